@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class FisshileCollideEnd : MonoBehaviour
+{
+    [SerializeField] PlayerMovement player;
+    void OnTriggerEnter2D(Collider2D collision)
+    {
+        player.EndFisshile();
+    }
+}

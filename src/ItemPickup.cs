@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ItemPickup : MonoBehaviour
+{
+    public int UpgradeID;
+    public Sprite Log;
+}
