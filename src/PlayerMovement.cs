@@ -221,7 +221,7 @@ public class PlayerMovement : MonoBehaviour
 
     public void FisshileInput(InputAction.CallbackContext context)
     {
-        if(Health == 1)
+        if(Health == 1 && State == 0)
         {
             return;
         }
