@@ -13,12 +13,15 @@ while (!Application.quitting && (line = Console.ReadLine()) != null)
     var keys = new List<string>();
     foreach (var word in line.Split(' ', StringSplitOptions.RemoveEmptyEntries))
     {
-        if (!int.TryParse(word, out frames))
+        if (int.TryParse(word, out var number))
+        {
+            frames = number;
+        }
+        else
         {
             keys.Add(word);
         }
     }
-    frames = Math.Max(frames, 1);
     keys.ForEach(key => Level.Press(key, InputActionPhase.Performed));
     for (int i = 0; i < frames && !Application.quitting; i++, frame++)
     {
