@@ -81,7 +81,7 @@ public static class Level
         var coalie = Box(null, "Coalie", 20, 0.5f, 1, 1, CoalieBody, false);
         var coalieBody = coalie.AddComponent<Rigidbody2D>();
         coalieBody.linearDamping = 3;
-        var enemy = Set(coalie.AddComponent<GroundEnemy>(), "moveSpeed", 6, "direction", 1, "rigidbody", coalieBody, "WallCheck", Make(coalie.transform, "WallCheck", -0.6f, 0).transform,
+        var enemy = Set(coalie.AddComponent<GroundEnemy>(), "moveSpeed", 6, "direction", -1, "rigidbody", coalieBody, "WallCheck", Make(coalie.transform, "WallCheck", -0.6f, 0).transform,
             "maxDistanceForWallCheck", 0.2f, "isWallLayer", (LayerMask)(1 << Ground), "MirrorFlipUpwardsLaunchForce", 8, "MirrorFlipSidewaysLaunchForce", 5);
         Box(coalie.transform, "Head", 0, 0.5f, 0.8f, 0.2f, Head, true).AddComponent<EnemyStomper>();
         Box(coalie.transform, "HitBox", 0, -0.1f, 1.2f, 0.6f, Damage, true);

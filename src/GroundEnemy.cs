@@ -19,7 +19,7 @@ public class GroundEnemy : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        if (direction > 0)
+        if (direction < 0)
         {
             direction = -1;
             transform.localScale = new Vector3(1, 1, 1);

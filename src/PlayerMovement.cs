@@ -428,7 +428,10 @@ public class PlayerMovement : MonoBehaviour
         UpdateHealthUI();
 
         //Failsafe end fisshille if you take damage during it
-        EndFisshile();
+        if (State == 1)
+        {
+            EndFisshile();
+        }
     }
 
     public void HealHealth(int health)
@@ -471,7 +474,7 @@ public class PlayerMovement : MonoBehaviour
 
         if (Health == 4)
         {
-            flame1.SetActive(true);
+            flame0.SetActive(true);
             flame1.SetActive(true);
             flame2.SetActive(true);
             flame3.SetActive(true);
@@ -480,7 +483,7 @@ public class PlayerMovement : MonoBehaviour
 
         if (Health == 3)
         {
-            flame1.SetActive(true);
+            flame0.SetActive(true);
             flame1.SetActive(true);
             flame2.SetActive(true);
             flame3.SetActive(false);
@@ -489,7 +492,7 @@ public class PlayerMovement : MonoBehaviour
 
         if (Health == 2)
         {
-            flame1.SetActive(true);
+            flame0.SetActive(true);
             flame1.SetActive(true);
             flame2.SetActive(false);
             flame3.SetActive(false);
@@ -498,7 +501,7 @@ public class PlayerMovement : MonoBehaviour
 
         if (Health == 1)
         {
-            flame1.SetActive(true);
+            flame0.SetActive(true);
             flame1.SetActive(false);
             flame2.SetActive(false);
             flame3.SetActive(false);
@@ -507,7 +510,7 @@ public class PlayerMovement : MonoBehaviour
 
         if (Health == 0)
         {
-            flame1.SetActive(false);
+            flame0.SetActive(false);
             flame1.SetActive(false);
             flame2.SetActive(false);
             flame3.SetActive(false);

@@ -289,7 +289,8 @@ public class JobTests
             if (hit == 1)
             {
                 Assert.Equal(3, Flames);
-                Assert.True(Body.linearVelocity.x > 0 && Body.linearVelocity.y > 0);
+                // Knocked back and up, with no dash hop as it wasn't dashing
+                Assert.True(Body.linearVelocity.x > 0 && Body.linearVelocity.y == 6);
             }
             Run(60);
         }
