@@ -44,10 +44,10 @@ public class GroundEnemy : MonoBehaviour
 
     void DirectionChange()
     {
-        bool isHitboxCollideingWithWall = Physics2D.Raycast(WallCheck.position, new Vector2(direction, 0), maxDistanceForWallCheck, isWallLayer);
+        bool isHitboxCollidingWithWall = Physics2D.Raycast(WallCheck.position, new Vector2(direction, 0), maxDistanceForWallCheck, isWallLayer);
         Debug.DrawRay(WallCheck.position, new Vector2(direction, 0) * maxDistanceForWallCheck, Color.red);
 
-        if (isHitboxCollideingWithWall)
+        if (isHitboxCollidingWithWall)
         {
             if (direction > 0)
             {

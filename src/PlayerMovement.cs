@@ -354,20 +354,15 @@ public class PlayerMovement : MonoBehaviour
 
     public void GroundCheck()
     {
-        Vector3 BBlineDirection = Vector3.down;
-
-        Vector3 BBpositionL = gcpL.position;
-        Vector3 BBpositionR = gcpR.position;
-
-        bool lisHitBoxCollideingWithGround = Physics2D.Raycast(gcpL.position, BBlineDirection, maxDistanceForGroundCheck, isGroundLayer);
+        bool isLeftCollidingWithGround = Physics2D.Raycast(gcpL.position, Vector3.down, maxDistanceForGroundCheck, isGroundLayer);
         //Visualize RayCastLength
-        Debug.DrawRay(BBpositionL, BBlineDirection * maxDistanceForGroundCheck, Color.red);
+        Debug.DrawRay(gcpL.position, Vector3.down * maxDistanceForGroundCheck, Color.red);
 
-        bool risHitBoxCollideingWithGround = Physics2D.Raycast(gcpR.position, BBlineDirection, maxDistanceForGroundCheck, isGroundLayer);
+        bool isRightCollidingWithGround = Physics2D.Raycast(gcpR.position, Vector3.down, maxDistanceForGroundCheck, isGroundLayer);
         //Visualize RayCastLength
-        Debug.DrawRay(BBpositionR, BBlineDirection * maxDistanceForGroundCheck, Color.red);
+        Debug.DrawRay(gcpR.position, Vector3.down * maxDistanceForGroundCheck, Color.red);
 
-        if (lisHitBoxCollideingWithGround || risHitBoxCollideingWithGround)
+        if (isLeftCollidingWithGround || isRightCollidingWithGround)
         {
             isGrounded = true;
             hasDoneMirrorBounce = false;
