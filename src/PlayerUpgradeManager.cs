@@ -24,11 +24,11 @@ public class PlayerUpgradeManager : MonoBehaviour
 
             if(collision.transform.TryGetComponent(out ItemPickup pickup))
             {
-                UpgradeBools[collision.transform.GetComponent<ItemPickup>().UpgradeID] = true;
+                UpgradeBools[pickup.UpgradeID] = true;
 
                 //Visual To comunicate Segment Acquiered
                 Log.SetActive(true);
-                LogRenderer.sprite = Logs[collision.transform.GetComponent<ItemPickup>().UpgradeID];
+                LogRenderer.sprite = Logs[pickup.UpgradeID];
 
                 Destroy(collision.transform.parent.gameObject);
 
